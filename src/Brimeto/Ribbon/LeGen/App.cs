@@ -30,7 +30,7 @@ namespace Brimeto.Ribbon.LeGen
                 Assembly = Assembly.GetExecutingAssembly(),
                 RibbonCommandType = typeof(RibbonCommand),
                 AvailabilityType = typeof(Availability),
-                CommandType = typeof(Command),
+                CommandType = typeof(ConvertFiltersToLegend),
                 ContextualHelp = new ContextualHelp(ContextualHelpType.Url,  LocalisedTexts.LeGenDocsLink),
                 BigImage = new BitmapImage(new Uri("pack://application:,,,/EvraRo;component/Resources/icon32.png")),
                 SmallImage = new BitmapImage(new Uri("pack://application:,,,/EvraRo;component/Resources/icon16.png"))

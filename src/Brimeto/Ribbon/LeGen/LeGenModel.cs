@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Events;
 using Brimeto.Ribbon.Extensions;
 using Brimeto.Ribbon.Resources;
 using Brimeto.Ribbon.Utils;

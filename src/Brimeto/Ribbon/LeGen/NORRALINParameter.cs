@@ -11,7 +11,7 @@ namespace Brimeto.Ribbon.LeGen {
         /// A BuiltInParameter value is wrapped as an ElementId, so the negative built-in ids take
         /// the built-in branch below.
         /// </summary>
-        public NORRALINParameter(Document doc, BuiltInParameter id) : this(doc, new(id)) {
+        public NORRALINParameter(Document doc, BuiltInParameter id) : this(doc, new ElementId(id)) {
         }
 
         public bool IsInstanceParam { get; private set; } = false;
