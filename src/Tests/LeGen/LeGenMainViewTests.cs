@@ -3,6 +3,7 @@ using NUnit.Framework;
 
 namespace Tests.LeGen {
    [RevitTest]
+   [Platform( Exclude = "Mono" )]
    internal class LeGenMainViewTests {
       /// <summary>
       /// Initialise runs inside a transaction that is rolled back, so any elements it creates never

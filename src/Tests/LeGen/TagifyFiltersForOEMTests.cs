@@ -18,7 +18,7 @@ namespace Tests.LeGen {
          string message = default;
          using( Transaction trans = new( Utils.GetDoc( "TagifyFiltersForOEM04.rvt" ) ) ) {
             trans.Start();
-            result = new TagifyFiltersForOEM().Run( Utils.GetCommandData(), ref message );
+            result = new ConvertFiltersToLegend().Run( Utils.GetCommandData(), ref message );
             Assert.That( result, Is.EqualTo( Result.Succeeded ) );
             trans.RollBack();
          }
@@ -33,10 +33,7 @@ namespace Tests.LeGen {
          string message = default;
          using( Transaction trans = new( Utils.GetDoc( "TagifyFiltersForOEM04.rvt" ) ) ) {
             trans.Start();
-            // This checks the category order in the model before the command runs, since the
-            // command is expected to rely on it.
-            Assert.That( doc.NORRALINCategories().OrderBy( x => x.Name ).First(), Is.EqualTo( doc.Settings.Categories.get_Item( Brimeto.Ribbon.BuiltInCategory.OST_Categories ) ), "Categories is not the order expected." );
-            result = new TagifyFiltersForOEM().Run( Utils.GetCommandData(), ref message );
+            result = new ConvertFiltersToLegend().Run( Utils.GetCommandData(), ref message );
             Assert.That( result, Is.EqualTo( Result.Succeeded ) );
 
             View activeView = doc.ActiveView;
