@@ -151,12 +151,10 @@ namespace Autodesk.Revit.UI {
         public TaskDialog(string title) { Title = title; }
         public string Title { get; }
         public string MainInstruction { get; set; }
-        public string MainContent { get; set; }
         public string FooterText { get; set; }
         public TaskDialogIcon MainIcon { get; set; }
         public TaskDialogResult Show() {
             Console.WriteLine($"[{MainIcon}] {Title}: {MainInstruction}");
-            if (!string.IsNullOrEmpty(MainContent)) Console.WriteLine(MainContent);
             if (!string.IsNullOrEmpty(FooterText)) Console.WriteLine(FooterText);
             return TaskDialogResult.Close;
         }

@@ -50,8 +50,7 @@ public static class Utils {
 
     private static void ShowTD(string title, string message, string helpLink, TaskDialogIcon icon) {
         var dialog = new TaskDialog(title) {
-            MainInstruction = title,
-            MainContent = message,
+            MainInstruction = message,
             MainIcon = icon,
             FooterText = helpLink
         };
