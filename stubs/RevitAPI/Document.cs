@@ -62,16 +62,15 @@ namespace Autodesk.Revit.DB {
         }
     }
 
-    public enum TransactionStatus { Uninitialized, Started, Committed, RolledBack }
+    public enum TransactionStatus { Started, Committed, RolledBack }
 
     /// <summary>Keeps no undo: changes take effect at once, and RollBack restores nothing.</summary>
     public class Transaction : IDisposable {
         public Transaction(Document document) { }
-        public TransactionStatus Status { get; private set; } = TransactionStatus.Uninitialized;
-        public TransactionStatus Start() => Status = TransactionStatus.Started;
+        public TransactionStatus Start() => TransactionStatus.Started;
         public TransactionStatus Start(string transactionName) => Start();
-        public TransactionStatus Commit() => Status = TransactionStatus.Committed;
-        public TransactionStatus RollBack() => Status = TransactionStatus.RolledBack;
+        public TransactionStatus Commit() => TransactionStatus.Committed;
+        public TransactionStatus RollBack() => TransactionStatus.RolledBack;
         public void Dispose() { }
     }
 
@@ -174,7 +173,6 @@ namespace Autodesk.Revit.DB {
             this.start = start;
             this.end = end;
         }
-        public XYZ GetEndPoint(int index) => index == 0 ? start : end;
         public Curve CreateTransformed(Transform transform) => new Line(transform.OfPoint(start), transform.OfPoint(end));
     }
 

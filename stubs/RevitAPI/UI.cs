@@ -14,7 +14,7 @@ namespace Autodesk.Revit.Attributes {
     [AttributeUsage(AttributeTargets.Class)]
     public class TransactionAttribute : Attribute {
         public TransactionAttribute(TransactionMode mode) { Mode = mode; }
-        public TransactionMode Mode { get; }
+        internal TransactionMode Mode { get; }
     }
 }
 
@@ -112,9 +112,9 @@ namespace Autodesk.Revit.UI {
             AssemblyName = assemblyName;
             ClassName = className;
         }
-        public string Text { get; set; }
-        public string AssemblyName { get; set; }
-        public string ClassName { get; set; }
+        internal string Text { get; }
+        internal string AssemblyName { get; }
+        internal string ClassName { get; }
         public string AvailabilityClassName { get; set; }
         public string ToolTip { get; set; }
         public ImageSource ToolTipImage { get; set; }
@@ -138,8 +138,8 @@ namespace Autodesk.Revit.UI {
             HelpType = helpType;
             HelpPath = helpPath;
         }
-        public ContextualHelpType HelpType { get; }
-        public string HelpPath { get; }
+        internal ContextualHelpType HelpType { get; }
+        internal string HelpPath { get; }
     }
 
     public enum TaskDialogIcon { TaskDialogIconNone, TaskDialogIconWarning, TaskDialogIconError }
@@ -149,7 +149,7 @@ namespace Autodesk.Revit.UI {
     /// <summary>Prints its title and texts to the console.</summary>
     public class TaskDialog {
         public TaskDialog(string title) { Title = title; }
-        public string Title { get; }
+        internal string Title { get; }
         public string MainInstruction { get; set; }
         public string FooterText { get; set; }
         public TaskDialogIcon MainIcon { get; set; }
