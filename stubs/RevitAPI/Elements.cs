@@ -222,14 +222,14 @@ namespace Autodesk.Revit.DB {
         public ElementId Duplicate(ViewDuplicateOption duplicateOption) {
             var copy = (View)Copy();
             copy.Name = Name + " Copy 1";
-            copy.elementOverrides = new();
             return Document.Add(copy).Id;
         }
         internal override Element Copy() {
             var copy = (View)base.Copy();
             copy.filters = new(filters);
             copy.filterOverrides = new(filterOverrides);
-            copy.elementOverrides = new(elementOverrides);
+            // The elements that the view owns are not copied, so neither are their overrides.
+            copy.elementOverrides = new();
             return copy;
         }
     }
