@@ -22,6 +22,17 @@ namespace Autodesk.Revit.ApplicationServices {
     public class Application {
         public DocumentSet Documents { get; } = new();
         internal Document ActiveDocument { get; set; }
+
+        /// <summary>Reads the model file, or takes the document already open from it, without activating it.</summary>
+        public Document OpenDocumentFile(string modelPathName) {
+            var path = Path.GetFullPath(modelPathName);
+            var document = Documents.documents.FirstOrDefault(x => x.FilePath == path);
+            if (document == null) {
+                document = ModelFile.Read(this, path);
+                Documents.documents.Add(document);
+            }
+            return document;
+        }
     }
 
     public class DocumentSet {
@@ -57,12 +68,7 @@ namespace Autodesk.Revit.UI {
 
         /// <summary>Reads the model file, or takes the document already open from it, and makes it active.</summary>
         public UIDocument OpenAndActivateDocument(string fileName) {
-            var path = Path.GetFullPath(fileName);
-            var document = Application.Documents.documents.FirstOrDefault(x => x.FilePath == path);
-            if (document == null) {
-                document = ModelFile.Read(Application, path);
-                Application.Documents.documents.Add(document);
-            }
+            var document = Application.OpenDocumentFile(fileName);
             Application.ActiveDocument = document;
             return new UIDocument(document);
         }

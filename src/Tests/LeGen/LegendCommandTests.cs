@@ -19,6 +19,11 @@ namespace Tests.LeGen {
          Assert.That( EvraRoUtils.GetAllViewLegends( doc ).Select( x => x.Name ), Is.EqualTo( new[] { "EvraRod - Level 1" } ) );
          Assert.That( Texts( doc.ActiveView ), Is.EqualTo( new[] { "Single doors" } ) );
          Assert.That( App.UIApp.Application.Documents.get_Item( "res.rvt" ), Is.Null, "The template stays open" );
+
+         Document unsaved = Utils.GetDoc( "Unsaved.rvt" );
+         Assert.That( EvraRoUtils.CopyLegendFromBundle( App.UIApp ), Is.EqualTo( "Reference Legend" ) );
+         Assert.That( (App.Doc, App.UIApp.Application.Documents.get_Item( "res.rvt" )), Is.EqualTo( (unsaved, (Document)null) ), "The template stays open" );
+         Assert.That( EvraRoUtils.CopyLegend( doc, unsaved ).Document, Is.SameAs( unsaved ), "The source's view is returned, not the copy" );
       }
 
       [Test, Description( "Run from a generated legend, the legend of its source view is refreshed; without that view, nothing is." )]

@@ -19,25 +19,25 @@ public class EvraRoUtils {
     public static string EvraRodViewPrefix { get; } = "EvraRod - ";
 
     /// <summary>
-    /// The template document is opened and activated so the legend can be copied from it; the
-    /// target is then made active again before the template is closed, because Revit cannot close
-    /// the active document.
+    /// The template document is opened in the background so the legend can be copied from it; the
+    /// target stays active, and the template is closed again even when the copy fails.
     /// </summary>
     public static string CopyLegendFromBundle(UIApplication uiApp) {
         var targetDoc = uiApp.ActiveUIDocument.Document;
         var resourcesFolder = Utils.Utils.GetPathToBundleResources(uiApp);
         var bundleLegend = Path.Combine(resourcesFolder, "res.rvt");
-        var sourceUiDoc = uiApp.OpenAndActivateDocument(bundleLegend);
-        var sourceDoc = sourceUiDoc.Document;
-        // If the template holds no duplicable legend, CopyLegend returns null and reading Name
-        // here throws.
-        var EvraRod = CopyLegend(sourceDoc, targetDoc);
-        // The name is read before the template closes, since the source view becomes unusable once
-        // its document is gone.
-        var EvraRodName = EvraRod.Name;
-        uiApp.OpenAndActivateDocument(targetDoc.PathName);
-        sourceDoc.Close(false);
-        return EvraRodName;
+        var sourceDoc = uiApp.Application.OpenDocumentFile(bundleLegend);
+        try {
+            // If the template holds no duplicable legend, CopyLegend returns null and reading Name
+            // here throws.
+            var EvraRod = CopyLegend(sourceDoc, targetDoc);
+            // The copy's name is returned: the target may have renamed it.
+            var EvraRodName = EvraRod.Name;
+            return EvraRodName;
+        }
+        finally {
+            sourceDoc.Close(false);
+        }
 
     }
 
@@ -58,11 +58,10 @@ public class EvraRoUtils {
             if (legendView != null) {
                 legendViewIdsToCopy.Add(legendView.Id);
                 t.Start(LocalisedTexts.ImportLegendTransactionName);
-                ElementTransformUtils.CopyElements(sourceDoc, legendViewIdsToCopy, targetDoc, null, null);
+                var copiedIds = ElementTransformUtils.CopyElements(sourceDoc, legendViewIdsToCopy, targetDoc, null, null);
                 t.Commit();
-                // The returned view belongs to the source document, not to the copy made in the
-                // target.
-                return legendView;
+                // The copy made in the target is returned, not the source's view.
+                return targetDoc.GetElement(copiedIds.First()) as View;
             }
 
             return null;

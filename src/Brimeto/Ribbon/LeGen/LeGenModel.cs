@@ -183,7 +183,7 @@ namespace Brimeto.Ribbon.LeGen
                 {
                     LegendOptions.HasUnpinnedElements = true;
                 }
-                string generatingViewName = GeneratingView.Name.Replace(EvraRoUtils.EvraRodViewPrefix, "");
+                string generatingViewName = GeneratingView.Name.Substring(EvraRoUtils.EvraRodViewPrefix.Length);
                 var views = new FilteredElementCollector(doc)
                     .OfClass(typeof(View))
                     .WhereElementIsNotElementType();
