@@ -29,11 +29,8 @@ public class EvraRoUtils {
         var sourceDoc = uiApp.Application.OpenDocumentFile(bundleLegend);
         try {
             // If the template holds no duplicable legend, CopyLegend returns null and reading Name
-            // here throws.
-            var EvraRod = CopyLegend(sourceDoc, targetDoc);
-            // The copy's name is returned: the target may have renamed it.
-            var EvraRodName = EvraRod.Name;
-            return EvraRodName;
+            // here throws. The copy's name is returned: the target may have renamed it.
+            return CopyLegend(sourceDoc, targetDoc).Name;
         }
         finally {
             sourceDoc.Close(false);

@@ -145,8 +145,7 @@ namespace Brimeto.Ribbon.LeGen
             {
                 // A new sorted collection is built on every read, so items added to it never reach
                 // the backing list.
-                var x = parameters.OrderBy(x => x.Name);
-                return new ObservableCollection<NORRALINParameter>(x);
+                return new ObservableCollection<NORRALINParameter>(parameters.OrderBy(x => x.Name));
             }
         }
 
@@ -155,7 +154,6 @@ namespace Brimeto.Ribbon.LeGen
         {
             var uiApp = commandData.Application;
             var doc = uiApp.ActiveUIDocument.Document;
-            var uiDoc = uiApp.ActiveUIDocument;
 
             #region Setting up LegendOptions
 
@@ -209,7 +207,7 @@ namespace Brimeto.Ribbon.LeGen
             #endregion
 
             //It is mandatory for us to check the existance of Filters, therefore if none exists, simply return
-            filterIds = (GeneratingView).GetFilters();
+            filterIds = GeneratingView.GetFilters();
             if (filterIds.Count == 0)
             {
                 Utils.Utils.ShowWarningTD(LocalisedTexts.ViewWithoutFiltersTitle, LocalisedTexts.ViewWithoutFilters,

@@ -39,7 +39,7 @@ namespace Brimeto.Ribbon.LeGen {
             var bindings = doc.ParameterBindings;
             // A parameter with no binding gives null, which is read as a type parameter.
             Binding binding = bindings[paramDef];
-            IsInstanceParam = binding is InstanceBinding ? true : false;
+            IsInstanceParam = binding is InstanceBinding;
         }
 
         public ElementId Id
