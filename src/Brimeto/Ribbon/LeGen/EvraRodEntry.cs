@@ -76,8 +76,7 @@ public class EvraRodEntry {
             }
         }
 
-        if (pidBackground == ElementId.InvalidElementId) return;
-        {
+        if (pidBackground != ElementId.InvalidElementId) {
             var pattBackground = generatingView.Document.GetElement(pidBackground);
             if (pattBackground != null) {
                 PatternIdBackground = pidBackground;
